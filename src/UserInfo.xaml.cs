@@ -1,0 +1,25 @@
+/*
+ * Code-behind for an empty user-group info control: the constructor only loads the XAML, whose
+ * grid has no children, and the class adds no members.
+ */
+using System.Windows.Controls;
+using System.Windows;
+using GarnoViaBusiness.User.Mananger;
+using GarnoViaBusiness.User.jsObj;
+using GarnoViaCommon.Common;
+using GarnoViaDomain.Common;
+using GarnoViaDomain.Const;
+
+namespace JalneLix
+{
+    /// <summary>
+    /// UserGroupInfoCtrl.xaml 的交互逻辑
+    /// </summary>
+    public partial class UserGroupInfoCtrl : UserControl
+    {
+        public UserGroupInfoCtrl()
+        {
+            InitializeComponent();
+        }
+    }
+}
