@@ -6,15 +6,15 @@
  * configuration in SystemMenuManager are updated only when the server returns no error. Dragging a
  * menu node onto a type 1 node moves it under that node and stores the new parent in the same way.
  */
-using GarnoViaBusiness.User.jsObj;
-using GarnoViaCommon.Common;
-using GarnoViaComUI.Ctrl;
-using GarnoViaComUI.Windows;
+using IsFitBusiness.User.jsObj;
+using IsFitCommon.Common;
+using IsFitComUI.Ctrl;
+using IsFitComUI.Windows;
 using JalneLix.Manager;
 using JalneLix.Model;
-using GARNOVIA.Common;
-using GARNOVIA.Common.Config.Model;
-using GARNOVIA_COMMON.JSONRPC;
+using ISFIT.Common;
+using ISFIT.Common.Config.Model;
+using ISFIT_COMMON.JSONRPC;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -22,9 +22,9 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using GarnoViaBusiness.User.Mananger;
-using GarnoViaDomain.Interface;
-using GarnoViaCommon.Res;
+using IsFitBusiness.User.Mananger;
+using IsFitDomain.Interface;
+using IsFitCommon.Res;
 namespace JalneLix
 {
     /// <summary>
@@ -46,7 +46,7 @@ namespace JalneLix
         /// Localized placeholder text for the name box; a name equal to it is rejected by
         /// CheckPermission as if nothing had been typed.
         /// </summary>
-        string permissionInputTipName = GarnoViaLanguageService.GetString("LNG_CustomKey2338");
+        string permissionInputTipName = IsFitLanguageService.GetString("LNG_CustomKey2338");
 
         public Permissions()
         {
@@ -94,7 +94,7 @@ namespace JalneLix
                 {
                     // The form is bound to a clone, so typing in it leaves the tree node unchanged
                     // until SavePermission copies the values back after a successful save.
-                    ShowPermissionDetail(GarnoViaCommon.Common.SerializableObject.Clone<JsPermission>(objPermission.Permission));
+                    ShowPermissionDetail(IsFitCommon.Common.SerializableObject.Clone<JsPermission>(objPermission.Permission));
                 }
 
             }
@@ -174,7 +174,7 @@ namespace JalneLix
             // Buttons and context-menu entries (types 3 and 4) take no children here.
             if (selectedPermission != null && (selectedPermission.Permission.type == 3 || selectedPermission.Permission.type == 4))
             {
-                UIExtend.Tips(GarnoViaLanguageService.GetString("LNG_CustomKey2339"));
+                UIExtend.Tips(IsFitLanguageService.GetString("LNG_CustomKey2339"));
                 return;
             }
 
@@ -208,10 +208,10 @@ namespace JalneLix
             ObjPermission selectedPermission = tvPermissions.SelectedItem as ObjPermission;
             if (selectedPermission == null)
             {
-                UIExtend.Tips(GarnoViaLanguageService.GetString("LNG_CustomKey2340"));
+                UIExtend.Tips(IsFitLanguageService.GetString("LNG_CustomKey2340"));
                 return;
             }
-            if (MsgBox.Question(GarnoViaLanguageService.GetString("LNG_CustomKey2341")) == MessageBoxResult.Yes)
+            if (MsgBox.Question(IsFitLanguageService.GetString("LNG_CustomKey2341")) == MessageBoxResult.Yes)
             {
                 try
                 {
@@ -232,7 +232,7 @@ namespace JalneLix
                 }
                 catch (Exception ex)
                 {
-                    MsgBox.Error(GarnoViaLanguageService.GetString("LNG_CustomKey2342"), ex);
+                    MsgBox.Error(IsFitLanguageService.GetString("LNG_CustomKey2342"), ex);
                 }
             }
         }
@@ -311,7 +311,7 @@ namespace JalneLix
         /// </summary>
         private void SavePermission()
         {
-            if (MsgBox.Question(GarnoViaLanguageService.GetString("LNG_CustomKey2343")) == MessageBoxResult.Yes)
+            if (MsgBox.Question(IsFitLanguageService.GetString("LNG_CustomKey2343")) == MessageBoxResult.Yes)
             {
                 JsPermission jsPermissionData = grdPermissionDetail.DataContext as JsPermission;
                 var selectedPermission = tvPermissions.SelectedItem as ObjPermission;
@@ -353,12 +353,12 @@ namespace JalneLix
                             // Name is set on the node as well as on its Permission, since the tree
                             // template shows the node's Name.
                             selectedPermission.Name = jsPermissionData.name;
-                            GARNOVIA.Common.CommonFunction.CopyPropertyValue(jsPermissionData, selectedPermission.Permission);
+                            ISFIT.Common.CommonFunction.CopyPropertyValue(jsPermissionData, selectedPermission.Permission);
                         }
                     }
                     catch (Exception ex)
                     {
-                        MsgBox.Error(GarnoViaLanguageService.GetString("LNG_CustomKey2344"), ex);
+                        MsgBox.Error(IsFitLanguageService.GetString("LNG_CustomKey2344"), ex);
                     }
 
 
@@ -518,20 +518,20 @@ namespace JalneLix
             {
                 if (String.IsNullOrEmpty(jsPermission.name.Trim()))
                 {
-                    UIExtend.Tips(GarnoViaLanguageService.GetString("LNG_CustomKey2345"));
+                    UIExtend.Tips(IsFitLanguageService.GetString("LNG_CustomKey2345"));
                     txtPermissionName.Focus();
                     return false;
                 }
                 else if (jsPermission.name.Trim() == permissionInputTipName)
                 {
-                    UIExtend.Tips(GarnoViaLanguageService.GetString("LNG_CustomKey2346"));
+                    UIExtend.Tips(IsFitLanguageService.GetString("LNG_CustomKey2346"));
                     txtPermissionName.Focus();
                     return false;
                 }
 
                 if (String.IsNullOrEmpty(jsPermission.code.Trim()))
                 {
-                    UIExtend.Tips(GarnoViaLanguageService.GetString("LNG_CustomKey2347"));
+                    UIExtend.Tips(IsFitLanguageService.GetString("LNG_CustomKey2347"));
                     cmbPermissionCode.Focus();
                     return false;
                 }
@@ -542,13 +542,13 @@ namespace JalneLix
                 {
                     if (String.IsNullOrEmpty(jsPermission.dllName.Trim()))
                     {
-                        UIExtend.Tips(GarnoViaLanguageService.GetString("LNG_CustomKey2348"));
+                        UIExtend.Tips(IsFitLanguageService.GetString("LNG_CustomKey2348"));
                         cmbDllName.Focus();
                         return false;
                     }
                     if (String.IsNullOrEmpty(jsPermission.className.Trim()))
                     {
-                        UIExtend.Tips(GarnoViaLanguageService.GetString("LNG_CustomKey2349"));
+                        UIExtend.Tips(IsFitLanguageService.GetString("LNG_CustomKey2349"));
                         cmbDllName.Focus();
                         return false;
                     }
@@ -557,7 +557,7 @@ namespace JalneLix
                 // The duplicate-name check runs last, after the required fields are present.
                 if (IsPermissionNameRepeat(jsPermission))
                 {
-                    UIExtend.Tips(GarnoViaLanguageService.GetString("LNG_CustomKey2350"));
+                    UIExtend.Tips(IsFitLanguageService.GetString("LNG_CustomKey2350"));
                     txtPermissionName.Focus();
                     return false;
                 }
@@ -733,7 +733,7 @@ namespace JalneLix
                   }
                   else
                   {
-                      MsgBox.Error(GarnoViaLanguageService.GetString("LNG_CustomKey2351")+err.ErrMessage);
+                      MsgBox.Error(IsFitLanguageService.GetString("LNG_CustomKey2351")+err.ErrMessage);
                   }
                 }
 

@@ -3,7 +3,7 @@
  * entry has a "class" or an "id" property; every other case returns false.
  */
 using ICSharpCode.Core;
-using IsFitBusiness.User.Mananager;
+using IsFitBusiness.User.Mananger;
 
 namespace JalneLix
 {

@@ -5,21 +5,21 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using GARNOVIA.Common;
+using ISFIT.Common;
 using EntityClass;
-using GARNOVIA.Common.Config.Model;
+using ISFIT.Common.Config.Model;
 
-using GarnoViaComUI;
-using GarnoViaComUI.Ctrl;
-using GARNOVIA_COMMON.JSONRPC;
-using GarnoViaComUI.Windows;
-using GarnoViaCommon.Common;
-using GarnoViaCommon.Config.Common;
-using GarnoViaDomain.Model;
+using IsFitComUI;
+using IsFitComUI.Ctrl;
+using ISFIT_COMMON.JSONRPC;
+using IsFitComUI.Windows;
+using IsFitCommon.Common;
+using IsFitCommon.Config.Common;
+using IsFitDomain.Model;
 using JalneLix.Manager;
-using GarnoViaBusiness.User.jsObj;
+using IsFitBusiness.User.jsObj;
 using JalneLix.Model;
-using GarnoViaBusiness.User.Mananger;
+using IsFitBusiness.User.Mananger;
 
 namespace JalneLix
 {

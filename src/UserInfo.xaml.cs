@@ -4,11 +4,11 @@
  */
 using System.Windows.Controls;
 using System.Windows;
-using GarnoViaBusiness.User.Mananger;
-using GarnoViaBusiness.User.jsObj;
-using GarnoViaCommon.Common;
-using GarnoViaDomain.Common;
-using GarnoViaDomain.Const;
+using IsFitBusiness.User.Mananger;
+using IsFitBusiness.User.jsObj;
+using IsFitCommon.Common;
+using IsFitDomain.Common;
+using IsFitDomain.Const;
 
 namespace JalneLix
 {

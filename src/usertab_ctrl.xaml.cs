@@ -3,19 +3,19 @@
  */
 using System.Windows;
 using System.Windows.Controls;
-using GARNOVIA.Common;
-using GarnoViaBusiness.User.jsObj;
-using GarnoViaBusiness.User.Mananger;
-using GarnoViaCommon.Common;
-using GarnoViaComUI.Ctrl;
-using GarnoViaComUI.Windows;
-using GARNOVIA_COMMON.JSONRPC;
+using ISFIT.Common;
+using IsFitBusiness.User.jsObj;
+using IsFitBusiness.User.Mananger;
+using IsFitCommon.Common;
+using IsFitComUI.Ctrl;
+using IsFitComUI.Windows;
+using ISFIT_COMMON.JSONRPC;
 using EntityClass;
 using JalneLix.Manager;
 using JalneLix.Model;
-using GarnoViaComUI;
-using GARNOVIA.Common.Config.Model;
-using GarnoViaCommon.Config.Common;
+using IsFitComUI;
+using ISFIT.Common.Config.Model;
+using IsFitCommon.Config.Common;
 namespace JalneLix
 {
     /// <summary>

@@ -4,7 +4,7 @@
  */
 using System;
 using System.Windows.Data;
-using GarnoViaBusiness.User.jsObj;
+using IsFitBusiness.User.jsObj;
 //处理根据节点或列表绑定到控件的解析转换类
 namespace JalneLix.Converter
 {
@@ -14,9 +14,9 @@ namespace JalneLix.Converter
         {
             if (value != null && value is JsUserGroup)
             {
-                return "/GarnoViaComUI;component/Imgs/usergroup.png";
+                return "/IsFitComUI;component/Imgs/usergroup.png";
             }
-            return "/GarnoViaComUI;component/Imgs/fileopen.png";
+            return "/IsFitComUI;component/Imgs/fileopen.png";
         }
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {

@@ -6,7 +6,7 @@
 using System;
 using System.Windows.Data;
 using System.Windows.Media;
-using GarnoViaComUI.Helper;
+using IsFitComUI.Helper;
 
 namespace JalneLix.Converter
 {
@@ -28,7 +28,7 @@ namespace JalneLix.Converter
             }
             // Null is the only case that follows the current skin; every non-null value gets a
             // fixed colour.
-            return GarnoViaAppSkin.ForegroundBrush;
+            return IsFitAppSkin.ForegroundBrush;
         }
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {

@@ -9,7 +9,7 @@ using System;
 using System.Linq;
 using System.Windows.Data;
 using JalneLix.Model;
-using GarnoViaBusiness.Platform;
+using IsFitBusiness.Platform;
 using System.Windows.Media.Imaging;
 using ICSharpCode.Core;
 
@@ -38,19 +38,19 @@ namespace JalneLix.Converter
                         // several catalogs: "NVR,DVR" matches a catalog of "dvr".
                         if (macNvrPicType.ToUpper().Contains(monitoredObj.ObjMonitored.Template.Catalog.ToUpper()))
                         {
-                            return "/GarnoViaComUI;component/Imgs/nvr_32.png";
+                            return "/IsFitComUI;component/Imgs/nvr_32.png";
                         }
                         if (monitoredObj.ObjMonitored.Template.Catalog.ToUpper() == "CHANNEL")
                         {
-                            return "/GarnoViaComUI;component/Imgs/channel.png";
+                            return "/IsFitComUI;component/Imgs/channel.png";
                         } 
                         if(monitoredObj.ObjMonitored.Template.IsArea)
                         {
-                            return "/GarnoViaComUI;component/Imgs/station_32.png";
+                            return "/IsFitComUI;component/Imgs/station_32.png";
                         }
                     }
 
-                    return "/GarnoViaComUI;component/Imgs/device.png";
+                    return "/IsFitComUI;component/Imgs/device.png";
                 }
             }
             return null;

@@ -5,7 +5,7 @@
  */
 using System;
 using System.Windows.Data;
-using GarnoViaBusiness.User.Mananger;
+using IsFitBusiness.User.Mananger;
 using System.Windows;
 
 namespace JalneLix.Converter

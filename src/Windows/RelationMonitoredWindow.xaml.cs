@@ -333,7 +333,7 @@ namespace JalneLix.Windows
         {
             if (objMonitored.HasChildren)
             {
-                foreach (var item in objMonitored.NodeChildren)
+                foreach (ObjRelateMonitored item in objMonitored.NodeChildren)
                 {
                     item.IsChecked = isChecked;
                     if (item.HasChildren)
@@ -363,7 +363,7 @@ namespace JalneLix.Windows
                 else
                 {
                     bool isMatch = false;
-                    foreach (var item in parent.NodeChildren)
+                    foreach (ObjRelateMonitored item in parent.NodeChildren)
                     {
                         if (item != objPermission && item.IsChecked != isChecked)
                         {
@@ -453,7 +453,7 @@ namespace JalneLix.Windows
 
                 if (item.HasChildren)
                 {
-                    GetSelectPermissions(lstSelectPermission, item.NodeChildren);
+                    GetSelectPermissions(lstSelectPermission, (IList<ObjRelateMonitored>)item.NodeChildren);
                 }
             }
         }

@@ -7,17 +7,17 @@
  * administrator.
  */
 using System;
-using GarnoViaComUI.Ctrl;
+using IsFitComUI.Ctrl;
 using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Input;
-using GarnoViaBusiness.User.Mananger;
-using GarnoViaCommon.Common;
-using GarnoViaComUI.Windows;
-using GarnoViaComUI.Helper;
+using IsFitBusiness.User.Mananger;
+using IsFitCommon.Common;
+using IsFitComUI.Windows;
+using IsFitComUI.Helper;
 using JalneLix.Windows.Company;
-using GarnoViaDomain.Const;
-using GarnoViaBusiness.User.jsObj;
+using IsFitDomain.Const;
+using IsFitBusiness.User.jsObj;
 using System.Collections;
 
 
@@ -52,7 +52,7 @@ namespace JalneLix.Ctrl.Company
         /// </summary>
         private void EnablePermissionContrl()
         {
-            PermissionManager.Instance.PermissionControl(typeof(JalneLix.Command.CompanyViewMenuCommand).FullName, btnAdd, btnEdit, btnDelete, btnSearch);
+            PermissionManager.Instance.PermissionControl(typeof(JalneLix.CompanyViewMenuCommand).FullName, btnAdd, btnEdit, btnDelete, btnSearch);
             // This runs after PermissionControl, so whatever that set, add and delete end up
             // collapsed for users who are not super administrators.
             if (!UserInfoManager.Instance.IsSuperAdmin)
@@ -89,7 +89,7 @@ namespace JalneLix.Ctrl.Company
             var company = GetCurrentCompany();
             if (company == null)
             {
-                UIExtend.Tips(GarnoViaLanguageService.GetString("LNG_CustomKey2316"));
+                UIExtend.Tips(IsFitLanguageService.GetString("LNG_CustomKey2316"));
                 return;
             }
             var win = new CompanyWindow(EnumDef.Mode.Edit, company);
@@ -106,24 +106,24 @@ namespace JalneLix.Ctrl.Company
             var company = GetCurrentCompany();
             if (company == null)
             {
-                UIExtend.Tips(GarnoViaLanguageService.GetString("LNG_CustomKey2317"));
+                UIExtend.Tips(IsFitLanguageService.GetString("LNG_CustomKey2317"));
                 return;
             }
             // A company is deleted only after three gates: something is selected, no user groups
             // are found and the user answers Yes to the confirmation.
             if (IsCompanyHasGroup(company))
             {
-                UIExtend.Tips(GarnoViaLanguageService.GetString("LNG_CustomKey2318"));
+                UIExtend.Tips(IsFitLanguageService.GetString("LNG_CustomKey2318"));
                 return;
             }
-            if (MsgBox.Question(GarnoViaLanguageService.GetString("LNG_CustomKey2319")) == MessageBoxResult.Yes)
+            if (MsgBox.Question(IsFitLanguageService.GetString("LNG_CustomKey2319")) == MessageBoxResult.Yes)
             {
                 var err = UserInfoManager.Instance.DeleteCompany(company.id);
                 // A non-null return from DeleteCompany counts as failure. Its ErrMessage is
                 // appended to the localised prefix, and the reload is skipped.
                 if (err != null)
                 {
-                    MsgBox.Error(GarnoViaLanguageService.GetString("LNG_CustomKey2320") + err.ErrMessage);
+                    MsgBox.Error(IsFitLanguageService.GetString("LNG_CustomKey2320") + err.ErrMessage);
                     return;
                 }
                 this.dgCompany.LoadData();
@@ -193,7 +193,7 @@ namespace JalneLix.Ctrl.Company
                 var result = UserInfoManager.Instance.QueryCompanies((JsCompanyCondition)pageInfo.QueryCondition);
                 if (result.Error == null)
                 {
-                    var pageResult = result.Result as GarnoViaDomain.Common.PageQueryResult<JsCompanyInfo>;
+                    var pageResult = result.Result as IsFitDomain.Common.PageQueryResult<JsCompanyInfo>;
                     if (pageResult != null)
                     {
                         // TotalNum gets the overall match count while only the current page's rows
@@ -207,11 +207,11 @@ namespace JalneLix.Ctrl.Company
                 // On a query error the total is zeroed before the message box, and the method then
                 // returns null.
                 pageInfo.TotalNum = 0;
-                MsgBox.Error(GarnoViaLanguageService.GetString("LNG_CustomKey2321") + result.Error.ErrMessage);
+                MsgBox.Error(IsFitLanguageService.GetString("LNG_CustomKey2321") + result.Error.ErrMessage);
             }
             catch (Exception ex)
             {
-                MsgBox.Error(GarnoViaLanguageService.GetString("LNG_CustomKey2322"), ex);
+                MsgBox.Error(IsFitLanguageService.GetString("LNG_CustomKey2322"), ex);
             }
             return null;
         }

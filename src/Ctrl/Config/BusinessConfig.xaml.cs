@@ -11,12 +11,12 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
-using GarnoViaDomain.Interface;
-using GarnoViaBusiness.ObjM.Extend;
-using GarnoViaBusiness.ObjM.Manager;
-using GarnoViaComUI.Helper;
-using GarnoViaComUI.Windows;
-using GarnoViaCommon.Common;
+using IsFitDomain.Interface;
+using IsFitBusiness.ObjM.Extend;
+using IsFitBusiness.ObjM.Manager;
+using IsFitComUI.Helper;
+using IsFitComUI.Windows;
+using IsFitCommon.Common;
 using System.Threading;
 
 
@@ -80,15 +80,15 @@ namespace JalneLix.Ctrl.Config
         /// <param name="e"></param>
         private void btnSave_Click(object sender, RoutedEventArgs e)
         {
-            if (MsgBox.Question(GarnoViaLanguageService.GetString("LNG_CustomKey2324")) == MessageBoxResult.Yes)//*是否确定更改配置，程序需要重新启动使用"
+            if (MsgBox.Question(IsFitLanguageService.GetString("LNG_CustomKey2324")) == MessageBoxResult.Yes)//*是否确定更改配置，程序需要重新启动使用"
             {
                 // The choice is read before the progress box starts, so the callback uses the
                 // captured module and never touches the radio buttons.
                 var chkBusiness = GetCheckedBusiness();
                 var progressInfo = new ProgressInfo
                 {
-                    Title = GarnoViaLanguageService.GetString("LNG_CustomKey2325"), //*正在切换"
-                    Message = GarnoViaLanguageService.GetString("LNG_CustomKey2326"),//*请等待..."
+                    Title = IsFitLanguageService.GetString("LNG_CustomKey2325"), //*正在切换"
+                    Message = IsFitLanguageService.GetString("LNG_CustomKey2326"),//*请等待..."
                     TotalValue = 0
                 };
                 ProgressBox.Show(progressInfo, (progress) =>
@@ -98,7 +98,7 @@ namespace JalneLix.Ctrl.Config
                         // The sleeps do no work; they only pace the progress messages.
                         Thread.Sleep(500);
                         var saveConfig = new TradeBusinnessConfig();
-                        var xml = new XMLProcess(GarnoViaXmlPath.UserXmlFilePath);
+                        var xml = new XMLProcess(IsFitXmlPath.UserXmlFilePath);
                         // With no module checked, for example after Reset, the stored entry is
                         // removed rather than saved empty.
                         if (chkBusiness == null)
@@ -110,17 +110,17 @@ namespace JalneLix.Ctrl.Config
                             saveConfig.PriorityBusinness = chkBusiness.GetType().FullName;
                             xml.Save(saveConfig);
                         }
-                        progress.Message = GarnoViaLanguageService.GetString("LNG_CustomKey2327");//*已切换,正在刷新,请等待..."
+                        progress.Message = IsFitLanguageService.GetString("LNG_CustomKey2327");//*已切换,正在刷新,请等待..."
                         Thread.Sleep(1000);
                         // GetWorthObjs runs only after the XML write; an exception in either step
                         // jumps to the error box and skips the reload.
                         ObjCfgManager.Instance.GetWorthObjs();
-                        progress.Message = GarnoViaLanguageService.GetString("LNG_CustomKey2328");//*配置成功"
+                        progress.Message = IsFitLanguageService.GetString("LNG_CustomKey2328");//*配置成功"
                         Thread.Sleep(1000);
                     }
                     catch (Exception ex)
                     {
-                        MsgBox.Error(GarnoViaLanguageService.GetString("LNG_CustomKey2329"), ex);//*配置失败！"
+                        MsgBox.Error(IsFitLanguageService.GetString("LNG_CustomKey2329"), ex);//*配置失败！"
                     }
                 });
             }
