@@ -158,6 +158,16 @@ namespace JalneLix
         private void LoadData()
         {
             cmbPermissionType.ItemsSource = PermissionTypeItem.PermissionTypes;
+            List<JsPermission> lstPermissions = null;
+            SendError sendError = PermissionManager.Instance.GetAllPermissions(ref lstPermissions);
+            if (sendError != null)
+            {
+                MsgBox.Error(sendError);
+                return;
+            }
+            // The editor shows every entry, its own command included.
+            obsPermissions = ObjPermission.OrganizationPermissionTree(lstPermissions, true);
+            tvPermissions.ItemsSource = obsPermissions;
         }
 
         /// <summary>
@@ -220,6 +230,7 @@ namespace JalneLix
                     var err = PermissionManager.Instance.DeletePermission(selectedPermission.Permission);
                     if (err == null)
                     {
+                        SystemMenuManager.DeleteSystemMenuConfig(selectedPermission.Permission);
                         DeleteLocalPermission(selectedPermission);
                         // After the delete, selection moves to the removed node's parent, which is
                         // also expanded.
@@ -242,7 +253,7 @@ namespace JalneLix
         /// </summary>
         private void RefreshPermission()
         {
-            // Only the permission type list is rebound here.
+            // The type list and the whole tree are loaded again.
             LoadData();
         }
 

@@ -29,8 +29,8 @@ namespace JalneLix.Manager
         /// </summary>
         private readonly static string mainMenuConfigFilePath = string.Empty;
         private readonly static string menuItemConfigFilePath = string.Empty;
-        private const string mainMenuConfigFileName = @"AddIns\ICSharpCode.SharpDevelop.addin";
-        private const string menuItemConfigFileName = @"AddIns\IsFitUI.addin";
+        private readonly static string mainMenuConfigFileName = Path.Combine("AddIns", "ICSharpCode.SharpDevelop.addin");
+        private readonly static string menuItemConfigFileName = Path.Combine("AddIns", "IsFitUI.addin");
 
         /// <summary>
         /// Value of the name attribute on the Path element that holds the top-level module menus;
@@ -102,8 +102,8 @@ namespace JalneLix.Manager
             string currentSysDiectory = Path.GetDirectoryName(AppDomain.CurrentDomain.BaseDirectory);
             // BaseDirectory ends with a separator, so GetDirectoryName returns the directory
             // itself and the Substring moves up one level: "C:\App\bin\" becomes "C:\App", giving
-            // "C:\App\AddIns\IsFitUI.addin".
-            currentSysDiectory = currentSysDiectory.Substring(0, currentSysDiectory.LastIndexOf(@"\"));
+            // "C:\App\AddIns\IsFitUI.addin"; "/app/bin/" becomes "/app" in the same way.
+            currentSysDiectory = currentSysDiectory.Substring(0, currentSysDiectory.LastIndexOf(Path.DirectorySeparatorChar));
             mainMenuConfigFilePath = Path.Combine(currentSysDiectory, mainMenuConfigFileName);
             menuItemConfigFilePath = Path.Combine(currentSysDiectory, menuItemConfigFileName);
             if (!File.Exists(mainMenuConfigFilePath))

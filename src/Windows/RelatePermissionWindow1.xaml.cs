@@ -288,8 +288,28 @@ namespace JalneLix.Windows
             }
         }
 
+        /// <summary>
+        /// Runs on a task: fetches every permission and the relations of the group (for a user, the
+        /// user's group); an error is shown through the Dispatcher and the tree is left as it was.
+        /// </summary>
         private void OnTaskLoadData()
         {
+            List<JsPermission> lstPermissions = null;
+            List<JsRelatePermission> lstGroupPermissions = null;
+            int groupId = this.userGroup != null ? this.userGroup.groupId : this.user.groupId;
+            SendError result = PermissionManager.Instance.GetAllPermissions(ref lstPermissions)
+                ?? UserGroupManager.Instance.GetGroupRelatePermissions(groupId, ref lstGroupPermissions);
+            if (result != null)
+            {
+                Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, (Action)(() =>
+                {
+                    MsgBox.Error(result.ErrMessage);
+                }));
+                waitingBox.HideWaiting();
+                return;
+            }
+            BindPermissionTreeData(lstPermissions, lstGroupPermissions);
+            waitingBox.HideWaiting();
         }
 
         /// <summary>

@@ -382,7 +382,15 @@ namespace IsFitBusiness.User.Mananger
             {
                 table.RemoveAll(r => r.relateById == owner.relateById && r.relateType == owner.relateType);
             }
-            table.AddRange(relatePermissions.Select(r => SerializableObject.Clone(r)));
+            // An entry with permissionId 0 only names an owner that keeps no grant.
+            table.AddRange(relatePermissions.Where(r => r.permissionId > 0).Select(r => SerializableObject.Clone(r)));
+            return null;
+        }
+
+        /// <summary>The grants stored for the group.</summary>
+        public SendError GetGroupRelatePermissions(int groupId, ref List<JsRelatePermission> relatePermissions)
+        {
+            relatePermissions = Table.Of<JsRelatePermission>().Where(r => r.relateById == groupId && r.relateType == 1).Select(r => SerializableObject.Clone(r)).ToList();
             return null;
         }
     }
@@ -394,6 +402,13 @@ namespace IsFitBusiness.User.Mananger
         /// <summary>Would hide the controls that the user may not use; see the file head.</summary>
         public void PermissionControl(string className, params object[] controls)
         {
+        }
+
+        /// <summary>Every stored permission.</summary>
+        public SendError GetAllPermissions(ref List<JsPermission> permissions)
+        {
+            permissions = Table.Of<JsPermission>().Select(p => SerializableObject.Clone(p)).ToList();
+            return null;
         }
 
         /// <summary>Stores the permission; a permissionId of 0 is given the next free number.</summary>
