@@ -1,0 +1,61 @@
+using System;
+using System.IO;
+using System.Linq;
+using ICSharpCode.Core;
+using IsFitBusiness.User.jsObj;
+using IsFitBusiness.User.Mananger;
+using Xunit;
+
+namespace JalneLix.Tests
+{
+    [Collection("Login")]
+    public class StartTests
+    {
+        private static AddIn LoadAddIn()
+        {
+            return AddIn.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "JalneLix.addin"));
+        }
+
+        [Fact]
+        public void AddInLetsTheSixMenuItemsThroughOnlyAfterLogin()
+        {
+            var addIn = LoadAddIn();
+            UserManager.Instance.IsLoginSucc = false;
+            Assert.Empty(addIn.MenuItems.Where(addIn.IsVisible));
+            Assert.Throws<UnauthorizedAccessException>(() => addIn.RunCommand(addIn.MenuItems[0]));
+
+            UserManager.Instance.IsLoginSucc = true;
+            try
+            {
+                var classes = addIn.MenuItems.Where(addIn.IsVisible).Select(item => item.Properties["class"]).ToList();
+                Assert.Equal(new[] { typeof(BusinessConfigMenuCommand), typeof(CompanyViewMenuCommand), typeof(ObjConfigMenuCommand),
+                    typeof(PermissionsMenuCommand), typeof(UsersMenuCommand), typeof(UserGroupsMenuCommand) }.Select(type => type.FullName), classes);
+            }
+            finally
+            {
+                UserManager.Instance.IsLoginSucc = false;
+            }
+        }
+
+        [Fact]
+        public void PluginPermissionControlNeedsLoginAndAClassOrId()
+        {
+            var control = new PluginPermissionControl();
+            var withId = new Properties();
+            withId["id"] = "Users";
+            var bare = new Properties();
+            bare["label"] = "Users";
+            UserManager.Instance.IsLoginSucc = true;
+            try
+            {
+                Assert.True(control.HasPermission(new Codon(withId)));
+                Assert.False(control.HasPermission(new Codon(bare)));
+            }
+            finally
+            {
+                UserManager.Instance.IsLoginSucc = false;
+            }
+            Assert.False(control.HasPermission(new Codon(withId)));
+        }
+    }
+}
