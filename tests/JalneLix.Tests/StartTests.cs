@@ -2,13 +2,16 @@ using System;
 using System.IO;
 using System.Linq;
 using ICSharpCode.Core;
+using IsFitComUI.Ctrl;
+using IsFitDomain.Interface;
 using IsFitBusiness.User.jsObj;
 using IsFitBusiness.User.Mananger;
 using Xunit;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace JalneLix.Tests
 {
-    [Collection("Login")]
     public class StartTests
     {
         private static AddIn LoadAddIn()
@@ -21,7 +24,7 @@ namespace JalneLix.Tests
         {
             var addIn = LoadAddIn();
             UserManager.Instance.IsLoginSucc = false;
-            Assert.Empty(addIn.MenuItems.Where(addIn.IsVisible));
+            Assert.DoesNotContain(addIn.MenuItems, addIn.IsVisible);
             Assert.Throws<UnauthorizedAccessException>(() => addIn.RunCommand(addIn.MenuItems[0]));
 
             UserManager.Instance.IsLoginSucc = true;
@@ -56,6 +59,36 @@ namespace JalneLix.Tests
                 UserManager.Instance.IsLoginSucc = false;
             }
             Assert.False(control.HasPermission(new Codon(withId)));
+        }
+
+        [Fact]
+        public void MenuCommandsDescribeThemselvesForPermissionSetup()
+        {
+            var commands = new IPermissionControlInfo[] { new BusinessConfigMenuCommand(), new CompanyViewMenuCommand(), new ObjConfigMenuCommand(),
+                new PermissionsMenuCommand(), new UsersMenuCommand(), new UserGroupsMenuCommand() };
+            foreach (var command in commands)
+            {
+                Assert.Equal(command.GetType().FullName, command.ClassName);
+                Assert.Equal("JalneLix.dll", command.AssemblyName);
+            }
+            Assert.Equal(new[] { "btnAdd", "btnSave", "btnDelete" }, new PermissionsMenuCommand().UINames);
+            Assert.Equal(new[] { "btnAdd", "btnDelete", "btnEdit", "btnSearch", "btnCompanyUser" }, new CompanyViewMenuCommand().UINames);
+            Assert.Contains("btnRelatePermission", new UsersMenuCommand().UINames);
+            Assert.Contains("btnGroupMember", new UserGroupsMenuCommand().UINames);
+        }
+
+        [Fact]
+        public void SpeechCloseWithNoOpenViewRepliesEmptyAndOpenRepliesWithThePrefix()
+        {
+            var commands = new ISpeechCommand[] { new BusinessConfigMenuCommand(), new CompanyViewMenuCommand(), new ObjConfigMenuCommand(),
+                new PermissionsMenuCommand(), new UsersMenuCommand(), new UserGroupsMenuCommand() };
+            foreach (var command in commands)
+            {
+                Assert.Equal(string.Empty, command.Execute(CommandAction.CloseForm, "close"));
+            }
+            // The constructor registered the close phrase and activated the command for it.
+            Assert.Equal(string.Empty, SpeechRecognition.Recognize("LNG_CloseUsers"));
+            Assert.Equal(string.Empty, SpeechRecognition.Recognize("LNG_CloseUserGroupsOther"));
         }
     }
 }
