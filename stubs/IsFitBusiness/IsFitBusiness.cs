@@ -126,6 +126,19 @@ namespace IsFitBusiness.User.Mananger
             return SqliteOper.Instance.Table<T>();
         }
 
+        /// <summary>Puts a copy of the item in place of the stored row that matches; an error when none does.</summary>
+        public static SendError Replace<T>(Predicate<T> match, T item, string what)
+        {
+            var rows = Of<T>();
+            int index = rows.FindIndex(match);
+            if (index < 0)
+            {
+                return new SendError(what + " not found");
+            }
+            rows[index] = SerializableObject.Clone(item);
+            return null;
+        }
+
         public static bool Contains(string text, string part)
         {
             return string.IsNullOrEmpty(part) || (text ?? "").IndexOf(part, StringComparison.OrdinalIgnoreCase) >= 0;
@@ -197,14 +210,7 @@ namespace IsFitBusiness.User.Mananger
 
         public SendError EditUser(JsUserInfomation user)
         {
-            var users = Table.Of<JsUserInfomation>();
-            int index = users.FindIndex(u => u.userId == user.userId);
-            if (index < 0)
-            {
-                return new SendError("user not found");
-            }
-            users[index] = SerializableObject.Clone(user);
-            return null;
+            return Table.Replace<JsUserInfomation>(u => u.userId == user.userId, user, "user");
         }
 
         public SendError DeleteUser(JsUserInfomation user)
@@ -265,14 +271,7 @@ namespace IsFitBusiness.User.Mananger
 
         public SendError EditCompany(JsCompanyInfo company)
         {
-            var companies = Table.Of<JsCompanyInfo>();
-            int index = companies.FindIndex(c => c.id == company.id);
-            if (index < 0)
-            {
-                return new SendError("company not found");
-            }
-            companies[index] = SerializableObject.Clone(company);
-            return null;
+            return Table.Replace<JsCompanyInfo>(c => c.id == company.id, company, "company");
         }
 
         public SendError DeleteCompany(int companyId)
@@ -327,14 +326,7 @@ namespace IsFitBusiness.User.Mananger
 
         public SendError EditGroup(JsUserGroup group)
         {
-            var groups = Table.Of<JsUserGroup>();
-            int index = groups.FindIndex(g => g.groupId == group.groupId);
-            if (index < 0)
-            {
-                return new SendError("group not found");
-            }
-            groups[index] = SerializableObject.Clone(group);
-            return null;
+            return Table.Replace<JsUserGroup>(g => g.groupId == group.groupId, group, "group");
         }
 
         public SendError DeleteGroup(JsUserGroup group)
@@ -425,14 +417,7 @@ namespace IsFitBusiness.User.Mananger
 
         public SendError EditPermission(JsPermission permission)
         {
-            var permissions = Table.Of<JsPermission>();
-            int index = permissions.FindIndex(p => p.permissionId == permission.permissionId);
-            if (index < 0)
-            {
-                return new SendError("permission not found");
-            }
-            permissions[index] = SerializableObject.Clone(permission);
-            return null;
+            return Table.Replace<JsPermission>(p => p.permissionId == permission.permissionId, permission, "permission");
         }
 
         public SendError DeletePermission(JsPermission permission)

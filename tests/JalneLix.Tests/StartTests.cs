@@ -14,6 +14,13 @@ namespace JalneLix.Tests
 {
     public class StartTests
     {
+        /// <summary>The six menu commands, each created as the host creates it.</summary>
+        private static object[] AllCommands()
+        {
+            return new object[] { new BusinessConfigMenuCommand(), new CompanyViewMenuCommand(), new ObjConfigMenuCommand(),
+                new PermissionsMenuCommand(), new UsersMenuCommand(), new UserGroupsMenuCommand() };
+        }
+
         private static AddIn LoadAddIn()
         {
             return AddIn.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "JalneLix.addin"));
@@ -64,8 +71,7 @@ namespace JalneLix.Tests
         [Fact]
         public void MenuCommandsDescribeThemselvesForPermissionSetup()
         {
-            var commands = new IPermissionControlInfo[] { new BusinessConfigMenuCommand(), new CompanyViewMenuCommand(), new ObjConfigMenuCommand(),
-                new PermissionsMenuCommand(), new UsersMenuCommand(), new UserGroupsMenuCommand() };
+            var commands = AllCommands().Cast<IPermissionControlInfo>();
             foreach (var command in commands)
             {
                 Assert.Equal(command.GetType().FullName, command.ClassName);
@@ -80,8 +86,7 @@ namespace JalneLix.Tests
         [Fact]
         public void SpeechCloseWithNoOpenViewRepliesEmptyAndOpenRepliesWithThePrefix()
         {
-            var commands = new ISpeechCommand[] { new BusinessConfigMenuCommand(), new CompanyViewMenuCommand(), new ObjConfigMenuCommand(),
-                new PermissionsMenuCommand(), new UsersMenuCommand(), new UserGroupsMenuCommand() };
+            var commands = AllCommands().Cast<ISpeechCommand>();
             foreach (var command in commands)
             {
                 Assert.Equal(string.Empty, command.Execute(CommandAction.CloseForm, "close"));
