@@ -69,7 +69,7 @@ namespace IsFitCommon.Common
                 }
                 foreach (var type in types)
                 {
-                    if (type.IsClass && !type.IsAbstract && interfaceType.IsAssignableFrom(type)
+                    if (type.IsClass && !type.IsAbstract && type.GetInterfaces().Contains(interfaceType)
                         && type.GetConstructor(Type.EmptyTypes) != null)
                     {
                         objects.Add(Activator.CreateInstance(type));
