@@ -60,6 +60,7 @@ namespace JalneLix.Windows
             }
 
             cmbUserGroup.ItemsSource = UserGroupManager.Instance.UserGroups;
+            cmbUserGroup.SelectedValue = userInfo.groupId.ToString();
             this.DataContext = userInfo;
 
             txtUserName.Text = userInfo.userName;   
@@ -172,6 +173,7 @@ namespace JalneLix.Windows
                 cmbUserGroup.Focus();
                 return false;
             }
+            userInfo.groupId = Convert.ToInt32(select.Id);
             
             if (userInfo.groupId < 1)
             {
