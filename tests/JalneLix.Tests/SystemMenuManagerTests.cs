@@ -86,15 +86,39 @@ namespace JalneLix.Tests
             Assert.Equal(before, File.ReadAllText(mainFile) + File.ReadAllText(moduleFile));
         }
 
+        /// <summary>
+        /// Under Mono, reflecting over every type of JalneLix.dll marks its WPF view contents as broken
+        /// for the rest of the domain, so the grouping is read in a domain of its own.
+        /// </summary>
+        public class Grouping : MarshalByRefObject
+        {
+            /// <summary>The key of the assembly's group, then the group's classes; null for an unknown assembly.</summary>
+            public string[] Read(string assemblyName)
+            {
+                var classes = SystemMenuManager.GetDllClass(assemblyName);
+                return classes == null ? null : SystemMenuManager.ClassInfos.Keys.Where(classes.Contains)
+                    .Concat(classes).Select(info => info.GetType().Name).ToArray();
+            }
+        }
+
         [Fact]
         public void ClassesAreGroupedByAssemblyName()
         {
-            var classes = SystemMenuManager.GetDllClass("JalneLix.dll");
-            Assert.Equal(new[] { typeof(BusinessConfigMenuCommand), typeof(CompanyViewMenuCommand), typeof(ObjConfigMenuCommand),
-                typeof(PermissionsMenuCommand), typeof(UserGroupsMenuCommand), typeof(UsersMenuCommand) }.Select(type => type.Name),
-                classes.Select(info => info.GetType().Name).OrderBy(name => name, StringComparer.Ordinal));
-            Assert.Contains(SystemMenuManager.ClassInfos.Keys, key => classes.Contains(key));
-            Assert.Null(SystemMenuManager.GetDllClass("Unknown.dll"));
+            var domain = AppDomain.CreateDomain("Grouping", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory });
+            try
+            {
+                var grouping = (Grouping)domain.CreateInstanceAndUnwrap(typeof(Grouping).Assembly.FullName, typeof(Grouping).FullName);
+                var names = grouping.Read("JalneLix.dll");
+                Assert.Equal(new[] { typeof(BusinessConfigMenuCommand), typeof(CompanyViewMenuCommand), typeof(ObjConfigMenuCommand),
+                    typeof(PermissionsMenuCommand), typeof(UserGroupsMenuCommand), typeof(UsersMenuCommand) }.Select(type => type.Name),
+                    names.Skip(1).OrderBy(name => name, StringComparer.Ordinal));
+                Assert.Contains(names[0], names.Skip(1));
+                Assert.Null(grouping.Read("Unknown.dll"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
         }
     }
 }
