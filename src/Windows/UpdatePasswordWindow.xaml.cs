@@ -8,7 +8,6 @@
 using System.Windows;
 using IsFitComUI.Ctrl;
 using IsFitBusiness.User.Mananger;
-using IsFitBusiness.User.Mananger;
 using IsFitComUI.Windows;
 using IsFitCommon.Common;
 namespace JalneLix.Windows

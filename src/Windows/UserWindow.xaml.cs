@@ -1,7 +1,6 @@
 using IsFitBusiness.Cache;
 using IsFitBusiness.User.jsObj;
 using IsFitBusiness.User.Mananger;
-using IsFitBusiness.User.Mananger;
 using IsFitCommon.Common;
 using IsFitComUI.Ctrl;
 using IsFitComUI.Windows;
