@@ -16,6 +16,7 @@ namespace Example
 {
     public static class Program
     {
+        [STAThread]
         public static int Main(string[] args)
         {
             UserManager.Instance.IsLoginSucc = true;

@@ -353,11 +353,12 @@ namespace JalneLix
                         if (isAdd)
                         {
                             // A new node is added under the node that was selected when Save was
-                            // pressed, which is the parent AddPermission used for pid.
+                            // pressed, which is the parent AddPermission used for pid; with nothing
+                            // selected it joins the top level.
                             ObjPermission objPermission = new ObjPermission(jsPermissionData);
                             objPermission.IsSelected = true;
-                            selectedPermission.IsExpanded = true;
-                            selectedPermission.Children.Add(objPermission);
+                            if (selectedPermission != null) selectedPermission.IsExpanded = true;
+                            (selectedPermission == null ? obsPermissions : selectedPermission.Children).Add(objPermission);
                         }
                         else
                         {
@@ -584,13 +585,13 @@ namespace JalneLix
         private bool IsPermissionNameRepeat(JsPermission jsPermission)
         {
             // Names must be unique among siblings. A new entry's siblings are the children of the
-            // selected node, its future parent; an edited entry's siblings are the children of the
-            // selected node's parent, and the entry's own id is skipped so it does not count
-            // against itself.
+            // selected node, its future parent, or the top-level entries when nothing is selected;
+            // an edited entry's siblings are the children of the selected node's parent, and the
+            // entry's own id is skipped so it does not count against itself.
             var selectedPermission = tvPermissions.SelectedItem as ObjPermission;
             if (jsPermission.permissionId == 0)
             {
-                var permissionList = selectedPermission.Children.ToList();
+                var permissionList = (selectedPermission == null ? obsPermissions : selectedPermission.Children).ToList();
                 foreach (var item in permissionList)
                 {
                     // Names are compared with Equals, an ordinal, case-sensitive match.

@@ -62,6 +62,7 @@ namespace JalneLix
             this.funcBar.F1_Action = new Action(this.AddUserGroup);
             this.funcBar.F2_Action = new Action(this.EditUserGroup);
             this.funcBar.F3_Action = new Action(this.DeleteUserGroup);
+            this.funcBar.F4_Action = new Action(this.RelatePermission);
             this.funcBar.F5_Action = new Action(this.SearchGroupMember);
             this.funcBar.F6_Action = new Action(this.RelationMonitored);
             this.funcBar.F7_Visibility = Visibility.Collapsed;

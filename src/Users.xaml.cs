@@ -165,7 +165,8 @@ namespace JalneLix
         {
             // TotalNum is reset first so that a failed query reports zero rows.
             pageInfo.TotalNum = 0;
-            List<JsUserInfomation> lst = UserInfoManager.Instance.QueryUsers("-1");
+            // The filter comes from GetQueryConditon, as UsersVM builds it for its own search.
+            ObservableCollection<JsUserInfomation> lst = UserInfoManager.Instance.QueryUsers((JsUserInfomation)pageInfo.QueryCondition);
             if (lst != null)
             {
                 ObservableCollection<JsUserInfomation> lstTemp = new ObservableCollection<JsUserInfomation>();

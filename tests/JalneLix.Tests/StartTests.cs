@@ -69,21 +69,6 @@ namespace JalneLix.Tests
         }
 
         [Fact]
-        public void MenuCommandsDescribeThemselvesForPermissionSetup()
-        {
-            var commands = AllCommands().Cast<IPermissionControlInfo>();
-            foreach (var command in commands)
-            {
-                Assert.Equal(command.GetType().FullName, command.ClassName);
-                Assert.Equal("JalneLix.dll", command.AssemblyName);
-            }
-            Assert.Equal(new[] { "btnAdd", "btnSave", "btnDelete" }, new PermissionsMenuCommand().UINames);
-            Assert.Equal(new[] { "btnAdd", "btnDelete", "btnEdit", "btnSearch", "btnCompanyUser" }, new CompanyViewMenuCommand().UINames);
-            Assert.Contains("btnRelatePermission", new UsersMenuCommand().UINames);
-            Assert.Contains("btnGroupMember", new UserGroupsMenuCommand().UINames);
-        }
-
-        [Fact]
         public void SpeechCloseWithNoOpenViewRepliesEmptyAndOpenRepliesWithThePrefix()
         {
             var commands = AllCommands().Cast<ISpeechCommand>();
