@@ -1,5 +1,5 @@
 /*
- * A host example: signs a super administrator in on the stand-in, loads JalneLix.dll through its
+ * A host example: signs the stand-in's stored super administrator in, loads JalneLix.dll through its
  * .addin file as the workbench does, prints the menu items that the plug-in's condition lets
  * through, and runs the command whose menu id or class is given on the command line, printing the
  * view content it opened or why it could not.
@@ -9,7 +9,6 @@ using System.IO;
 using System.Linq;
 using ICSharpCode.Core;
 using ICSharpCode.SharpDevelop.Gui;
-using IsFitBusiness.User.jsObj;
 using IsFitBusiness.User.Mananger;
 
 namespace Example
@@ -19,9 +18,11 @@ namespace Example
         [STAThread]
         public static int Main(string[] args)
         {
+            var admin = UserInfoManager.Instance.QueryUsers("-1").First(user => user.groupType == 1);
             UserManager.Instance.IsLoginSucc = true;
-            UserManager.Instance.UserId = "1";
-            UserInfoManager.Instance.LoginUserDetail = new JsUserInfomation { userId = "1", userName = "admin", groupId = 1, groupName = "SuperAdmin", groupType = 1 };
+            UserManager.Instance.UserId = admin.userId;
+            UserManager.Instance.Pswd = admin.password;
+            UserInfoManager.Instance.LoginUserDetail = admin;
 
             var addIn = AddIn.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "JalneLix.addin"));
             foreach (var item in addIn.MenuItems.Where(addIn.IsVisible))

@@ -249,8 +249,8 @@ namespace JalneLix.Manager
             nodevalue.SetAttributeValue("class", jsPermission.className);
             list.Add(nodevalue);
 
-            // A Pad with the same code is written next to the menu item, with the menu name as its
-            // title and no parent key.
+            // A Pad with the same code is written too, with the menu name as its title and no
+            // parent key, so it joins the path that already holds the pads.
             nodevalue = new XmlNodeAttributeValue("Path", "Pad", "id", "name"); // 面板
             nodevalue.SetUniqueAttrValue(jsPermission.code); // 设置唯一键
             nodevalue.SetAttributeValue("title", jsPermission.name);

@@ -2,9 +2,11 @@
  * Stand-in for the IsFitBusiness library, holding only the members that the plug-in calls: the
  * user, group, company, permission and relation records, their managers, the login state, the
  * monitored-object tree and the business setting. The managers keep their records in the
- * in-memory tables of ISFIT_COMMON.SqliteOper and answer a null SendError on success. Copies of a
- * group's object relations per member are not kept, so the calls that would refresh them do
- * nothing, and PermissionControl leaves every control as it is.
+ * in-memory tables of ISFIT_COMMON.SqliteOper and answer a null SendError on success. The tables
+ * start as an installed server's would: the SuperAdmin group (id 1, groupType 1) and its
+ * administrator (userId "1", name and password "admin"); the monitored-object tree starts with one
+ * area holding two devices. Copies of a group's object relations per member are not kept, so the
+ * calls that would refresh them do nothing.
  */
 using System;
 using System.Collections;
@@ -12,6 +14,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
+using System.Windows;
 using System.Xml;
 using IsFitBusiness.Cache;
 using IsFitBusiness.ObjM.Extend;
@@ -121,6 +124,17 @@ namespace IsFitBusiness.User.Mananger
 {
     internal static class Table
     {
+        /// <summary>Fills the tables with the rows an installed server starts with; see the file head.</summary>
+        static Table()
+        {
+            Of<JsUserGroup>().Add(new JsUserGroup { groupId = 1, groupName = "SuperAdmin", groupType = 1 });
+            Of<JsUserInfomation>().Add(new JsUserInfomation
+            {
+                userId = "1", userName = "admin", realName = "Administrator", password = "admin",
+                passwordExpiry = "2099-12-31 00:00:00", groupId = 1, groupName = "SuperAdmin", groupType = 1
+            });
+        }
+
         public static List<T> Of<T>()
         {
             return SqliteOper.Instance.Table<T>();
@@ -208,9 +222,17 @@ namespace IsFitBusiness.User.Mananger
             return null;
         }
 
+        /// <summary>Replaces the stored user; an empty password or passwordExpiry keeps the stored one.</summary>
         public SendError EditUser(JsUserInfomation user)
         {
-            return Table.Replace<JsUserInfomation>(u => u.userId == user.userId, user, "user");
+            var stored = Table.Of<JsUserInfomation>().FirstOrDefault(u => u.userId == user.userId);
+            var edited = SerializableObject.Clone(user);
+            if (stored != null)
+            {
+                edited.password = string.IsNullOrEmpty(user.password) ? stored.password : user.password;
+                edited.passwordExpiry = string.IsNullOrEmpty(user.passwordExpiry) ? stored.passwordExpiry : user.passwordExpiry;
+            }
+            return Table.Replace<JsUserInfomation>(u => u.userId == user.userId, edited, "user");
         }
 
         public SendError DeleteUser(JsUserInfomation user)
@@ -391,9 +413,42 @@ namespace IsFitBusiness.User.Mananger
     {
         public static PermissionManager Instance { get; } = new PermissionManager();
 
-        /// <summary>Would hide the controls that the user may not use; see the file head.</summary>
+        /// <summary>
+        /// For a user who is not a super administrator, collapses each control, and each named
+        /// element inside it, whose Name is the code of a button (type 3) under the menu of this
+        /// class that the user's group is not granted; the rest are left as they are.
+        /// </summary>
         public void PermissionControl(string className, params object[] controls)
         {
+            if (UserInfoManager.Instance.IsSuperAdmin)
+            {
+                return;
+            }
+            var login = UserInfoManager.Instance.LoginUserDetail;
+            int groupId = login == null ? 0 : login.groupId;
+            var permissions = Table.Of<JsPermission>();
+            var menuIds = new HashSet<int>(permissions.Where(p => p.type == 2 && p.className == className).Select(p => p.permissionId));
+            var granted = new HashSet<int>(Table.Of<JsRelatePermission>().Where(r => r.relateType == 1 && r.relateById == groupId).Select(r => r.permissionId));
+            var buttons = permissions.Where(p => p.type == 3 && menuIds.Contains(p.pid)).ToList();
+            var denied = new HashSet<string>(buttons.Where(p => !granted.Contains(p.permissionId)).Select(p => p.code)
+                .Except(buttons.Where(p => granted.Contains(p.permissionId)).Select(p => p.code)));
+            foreach (var control in controls.OfType<DependencyObject>())
+            {
+                Collapse(control, denied);
+            }
+        }
+
+        private static void Collapse(DependencyObject element, HashSet<string> denied)
+        {
+            var framework = element as FrameworkElement;
+            if (framework != null && denied.Contains(framework.Name))
+            {
+                framework.Visibility = Visibility.Collapsed;
+            }
+            foreach (var child in LogicalTreeHelper.GetChildren(element).OfType<DependencyObject>())
+            {
+                Collapse(child, denied);
+            }
         }
 
         /// <summary>Every stored permission.</summary>
@@ -526,8 +581,18 @@ namespace IsFitBusiness.ObjM.Manager
     {
         public static ObjCfgManager Instance { get; } = new ObjCfgManager();
 
-        /// <summary>The top level of the monitored-object tree.</summary>
-        public List<ObjTreeItem> ObjTreeItems { get; } = new List<ObjTreeItem>();
+        /// <summary>The top level of the monitored-object tree: one area holding two devices.</summary>
+        public List<ObjTreeItem> ObjTreeItems { get; } = new List<ObjTreeItem> { new ObjTreeItem { MonitoredVM = new ObjMonitoredVM { Model = Area() } } };
+
+        private static ObjMonitored Area()
+        {
+            var area = new ObjMonitored { Id = "1", Name = "Area 1", Template = new Platform.ObjTemplate { Catalog = "AREA", IsArea = true } };
+            foreach (var id in new[] { "2", "3" })
+            {
+                area.Children.Add(new ObjMonitored { Id = id, Name = "Device " + id, ParentId = area.Id, Template = new Platform.ObjTemplate { Catalog = "DEVICE" } });
+            }
+            return area;
+        }
 
         /// <summary>The setting that XMLProcess.Save wrote to the user's settings file; null when there is none.</summary>
         public TradeBusinnessConfig GetTradeBusinnessConfig()

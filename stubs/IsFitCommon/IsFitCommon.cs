@@ -280,7 +280,8 @@ namespace IsFitCommon.Common
 
         /// <summary>
         /// The parent named by the value, created under the document element when missing; with no
-        /// parent named, the element's current parent, else the first parent element.
+        /// parent named, the element's current parent, else the first parent element that already
+        /// holds elements of its tag, else the first parent element.
         /// </summary>
         private static XmlElement FindParent(XmlDocument doc, XmlNodeAttributeValue value)
         {
@@ -292,7 +293,9 @@ namespace IsFitCommon.Common
             else
             {
                 var node = Find(doc, value);
-                parent = node != null ? (XmlElement)node.ParentNode : Parents(doc, value).FirstOrDefault();
+                parent = node != null ? (XmlElement)node.ParentNode
+                    : Parents(doc, value).FirstOrDefault(item => item.ChildNodes.OfType<XmlElement>().Any(child => child.Name == value.NodeTag))
+                    ?? Parents(doc, value).FirstOrDefault();
             }
             if (parent == null)
             {

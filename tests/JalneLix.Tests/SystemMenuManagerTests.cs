@@ -49,7 +49,9 @@ namespace JalneLix.Tests
             var item = Element(moduleFile, "MenuItem", "TestMenu");
             Assert.Equal("/SharpDevelop/Workbench/MainMenu/System", (string)item.Parent.Attribute("name"));
             Assert.Equal("JalneLix.TestMenu", (string)item.Attribute("class"));
-            Assert.Equal("Test menu", (string)Element(moduleFile, "Pad", "TestMenu").Attribute("title"));
+            var pad = Element(moduleFile, "Pad", "TestMenu");
+            Assert.Equal("Test menu", (string)pad.Attribute("title"));
+            Assert.Equal("/SharpDevelop/Workbench/Pads", (string)pad.Parent.Attribute("name"));
             Reload();
             Assert.Contains(SystemMenuManager.MenuItems, info => info.Id == "TestMenu" && info.AssemblyName == "JalneLix");
 
