@@ -669,6 +669,12 @@ namespace JalneLix
                 // mouse itself, so the selection stays put during the drag.
                 e.Handled = true;
             }
+            else if (moveOriginalPermission != null)
+            {
+                // The button was released outside the tree, so the drag ends here.
+                this.Cursor = null;
+                moveOriginalPermission = null;
+            }
         }
 
         private void tvPermissions_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
@@ -717,7 +723,8 @@ namespace JalneLix
         private void CopyMenuToModule(ObjPermission moveOriginalPermission, ObjPermission copyToPermission)
         {
             // The node is moved in the tree before the server is told: it joins the new parent's
-            // children and is selected, then leaves the old parent's children.
+            // children and is selected, then leaves the old parent's children; if the server
+            // rejects the edit, it goes back.
             if (moveOriginalPermission.PermisionId != copyToPermission.PermisionId)
             {
                 // The old parent id is saved first because Pid is overwritten just below and is
@@ -745,6 +752,10 @@ namespace JalneLix
                   }
                   else
                   {
+                      // The server kept the old parent, so the node goes back under it.
+                      moveOriginalPermission.Pid = moveOriginalPermission.Permission.pid = originalPermisionPid;
+                      copyToPermission.Children.Remove(moveOriginalPermission);
+                      originalParentPermision.Children.Add(moveOriginalPermission);
                       MsgBox.Error(IsFitLanguageService.GetString("LNG_CustomKey2351")+err.ErrMessage);
                   }
                 }

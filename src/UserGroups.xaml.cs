@@ -117,7 +117,13 @@ namespace JalneLix
                 sql = string.Format(sql, "-1");//传入参数-1 表示查询所有用户组
             }
 
-            List<JsUserGroup> rlt = SqliteOper.Instance.GetLstFromDB<JsUserGroup>(sql);
+            // The lookup lists all groups; the name filter and group restriction that
+            // GetQueryCondition built are applied to its rows.
+            dynamic condition = pageInfo.QueryCondition;
+            string groupName = condition.GroupName;
+            int groupId = condition.GroupId;
+            List<JsUserGroup> rlt = SqliteOper.Instance.GetLstFromDB<JsUserGroup>(sql)
+                .Where(g => (groupId == 0 || g.groupId == groupId) && g.groupName.Contains(groupName)).ToList();
 
             // Rows come back as an ObservableCollection so that removing one from ItemsSource in
             // DeleteUserGroup also updates the grid on screen.

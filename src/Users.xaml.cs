@@ -327,8 +327,9 @@ namespace JalneLix
             jsUserInfomation.userName = this.txtUserName.Text.Trim();
             DataTreeItem selectTreeItem = (DataTreeItem) cmbUserGroup.SelectedItem;
             // For a positive Id, a tree item with a null ObjSource is a company and any other item
-            // is a group; for example, Id "7" sets companyId 7 or groupId 7.
-            if (Convert.ToInt32(selectTreeItem.Id) > 0)
+            // is a group; for example, Id "7" sets companyId 7 or groupId 7. With no item selected
+            // (an empty group list) the else branch below applies.
+            if (selectTreeItem != null && Convert.ToInt32(selectTreeItem.Id) > 0)
             {
                 if (selectTreeItem.ObjSource == null) //公司
                 {

@@ -286,11 +286,14 @@ namespace JalneLix
             }
             if (MsgBox.Question(IsFitCommon.Common.IsFitLanguageService.GetString("LNG_CustomKey2383")) == MessageBoxResult.Yes)
             {
-                // A null SendError means success, and the group tree is then reloaded from the
-                // manager.
+                // A null SendError means success: the selection and its member list are cleared
+                // and the group tree is reloaded from the manager's rebuilt list.
                 SendError ret = UserGroupManager.Instance.DeleteGroup(CurrentUserGroup);
                 if (ret == null)
                 {
+                    CurrentUserGroup = null;
+                    lstUsers.Clear();
+                    UserGroupManager.Instance.UserGroups = null;
                     this.UserGroups = UserGroupManager.Instance.UserGroups;
                 }
                 else

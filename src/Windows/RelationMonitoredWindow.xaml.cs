@@ -33,7 +33,7 @@ namespace JalneLix.Windows
     {
         /// <summary>
         /// Group whose relations are shown; in user mode it is a new instance holding only that
-        /// user's group id and name.
+        /// user's group id, name and type.
         /// </summary>
         private JsUserGroup userGroup;
         /// <summary>
@@ -55,7 +55,7 @@ namespace JalneLix.Windows
         public RelationMonitoredWindow(JsUserInfomation user)
         {
             InitializeComponent();
-            userGroup = new JsUserGroup { groupId = user.groupId, groupName = user.groupName };
+            userGroup = new JsUserGroup { groupId = user.groupId, groupName = user.groupName, groupType = user.groupType };
             this.Title = string.Format(IsFitLanguageService.GetString("LNG_CustomKey2469"), user.userName);
             relateType = 2;
             this.btnConfirm.Visibility = Visibility.Hidden;

@@ -98,7 +98,7 @@ namespace JalneLix.Windows
                     if (userInfo != null)
                     {
                         err = UserInfoManager.Instance.AddUser(userInfo);
-                        UserInfoManager.Instance.AddUserSaveUserDevRela(userInfo.groupId.ToString(), userInfo.userId.ToString());
+                        if (err == null) UserInfoManager.Instance.AddUserSaveUserDevRela(userInfo.groupId.ToString(), userInfo.userId.ToString());
                     }
                 }
                 else if (mode == EnumDef.Mode.Edit)
@@ -158,7 +158,12 @@ namespace JalneLix.Windows
                 txtPhone.Focus();
                 return false;
             }
-            CommonFunction.IsPhone(userInfo.phone.Trim());
+            if (!CommonFunction.IsPhone(userInfo.phone.Trim()))
+            {
+                UIExtend.Tips("手機號碼格式錯誤");
+                txtPhone.Focus();
+                return false;
+            }
             if (!string.IsNullOrEmpty( userInfo.email.Trim()) && !CommonFunction.IsEmail(userInfo.email.Trim()))
             {
                 UIExtend.Tips(IsFitLanguageService.GetString("LNG_CustomKey2453"));//"郵箱地址格式錯誤");
