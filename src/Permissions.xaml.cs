@@ -60,7 +60,7 @@ namespace JalneLix
             // time the control is loaded.
             this.Loaded += (sender, e) =>
                 {
-                    UserPermissionContrl();
+                    UserPermissionControl();
                 };
             BindComboBoxSource();
 
@@ -76,7 +76,7 @@ namespace JalneLix
             LoadData();
         }
 
-        private void UserPermissionContrl()
+        private void UserPermissionControl()
         {
             // Passes both toolbars and the tree's context menu to PermissionManager together with
             // the full type name of PermissionsMenuCommand, so the permission rules for that
@@ -626,8 +626,7 @@ namespace JalneLix
         /// <returns></returns>
         private ObjPermission GetCurrentPermission()
         {
-            var selectedPermission = tvPermissions.SelectedItem as ObjPermission;
-            return selectedPermission;
+            return tvPermissions.SelectedItem as ObjPermission;
         }
 
         private void tvPermissions_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -708,8 +707,7 @@ namespace JalneLix
             if (VisualDependency.IsDependencyHasParent<TreeViewItem>(source as DependencyObject))
             {
                 var parentElement = VisualDependency.FindVisualParent<TreeViewItem>(source as DependencyObject);
-                ObjPermission objPermission = parentElement.DataContext as ObjPermission;
-                return objPermission;
+                return parentElement.DataContext as ObjPermission;
             }
             return null;
         }

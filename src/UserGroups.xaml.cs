@@ -54,24 +54,24 @@ namespace JalneLix
             // permission rules below hide any buttons.
             InitEvent();
 
-            UserPermissionContrl();
+            UserPermissionControl();
         }
 
         private void InitEvent()
         {
-            this.funcBar.F1_Action = new Action(this.AddUserGroup);
-            this.funcBar.F2_Action = new Action(this.EditUserGroup);
-            this.funcBar.F3_Action = new Action(this.DeleteUserGroup);
-            this.funcBar.F4_Action = new Action(this.RelatePermission);
-            this.funcBar.F5_Action = new Action(this.SearchGroupMember);
-            this.funcBar.F6_Action = new Action(this.RelationMonitored);
+            this.funcBar.F1_Action = this.AddUserGroup;
+            this.funcBar.F2_Action = this.EditUserGroup;
+            this.funcBar.F3_Action = this.DeleteUserGroup;
+            this.funcBar.F4_Action = this.RelatePermission;
+            this.funcBar.F5_Action = this.SearchGroupMember;
+            this.funcBar.F6_Action = this.RelationMonitored;
             this.funcBar.F7_Visibility = Visibility.Collapsed;
             this.grdUserGroup.OnPageCondition = GetQueryCondition;
             this.grdUserGroup.OnPageLoadData = QueryGroupData;
             this.grdUserGroup.LoadData();
         }
 
-        private void UserPermissionContrl()
+        private void UserPermissionControl()
         {
             // Per-button permissions are resolved by the full type name of UserGroupsMenuCommand;
             // after that, non-admins lose the whole bar no matter which buttons that step left
@@ -167,11 +167,11 @@ namespace JalneLix
 
         private void SearchGroupMember()
         {
-            JsUserGroup cunrrGroup = this.grdUserGroup.SelectedItem as JsUserGroup;
+            JsUserGroup selectedGroup = this.grdUserGroup.SelectedItem as JsUserGroup;
 
-            if (cunrrGroup != null)
+            if (selectedGroup != null)
             {
-                UserGroupMemberWindow dlg = new UserGroupMemberWindow(cunrrGroup);
+                UserGroupMemberWindow dlg = new UserGroupMemberWindow(selectedGroup);
                 dlg.ShowDialogExt(true);
             }
         }
@@ -189,9 +189,9 @@ namespace JalneLix
 
         private void EditUserGroup()
         {
-            JsUserGroup cunrrGroup = this.grdUserGroup.SelectedItem as JsUserGroup;
+            JsUserGroup selectedGroup = this.grdUserGroup.SelectedItem as JsUserGroup;
 
-            if (cunrrGroup != null)
+            if (selectedGroup != null)
             {
                 UserGroupWindow dlg = new UserGroupWindow(EnumDef.Mode.Edit);
                 dlg.ShowDialogExt(true);
@@ -200,15 +200,15 @@ namespace JalneLix
 
         private void DeleteUserGroup()
         {
-            JsUserGroup cunrrGroup = this.grdUserGroup.SelectedItem as JsUserGroup;
-            if (cunrrGroup == null)
+            JsUserGroup selectedGroup = this.grdUserGroup.SelectedItem as JsUserGroup;
+            if (selectedGroup == null)
             {
                 UIExtend.Tips(IsFitLanguageService.GetString("LNG_CustomKey2381"));
                 return;
             }
             // The name is lowered before comparing, so "SuperAdmin" or "SUPERADMIN" is refused
             // just like "superadmin".
-            if (cunrrGroup.groupName.ToLower().Equals("superadmin"))
+            if (selectedGroup.groupName.ToLower().Equals("superadmin"))
             {
                 UIExtend.Tips(IsFitLanguageService.GetString("LNG_CustomKey2382"));
                 return;
@@ -219,22 +219,22 @@ namespace JalneLix
                 List<JsUserInfomation> ls = new List<JsUserInfomation>();
                 // Members are looked up only after the user confirms, and any member found stops
                 // the delete before the manager is called.
-                UserGroupManager.Instance.GetGroupMember(cunrrGroup, ref ls);
+                UserGroupManager.Instance.GetGroupMember(selectedGroup, ref ls);
                 if (ls.Count > 0)
                 {
                     UIExtend.Tips(IsFitLanguageService.GetString("LNG_GroupHaveMembers"));
                     return;
                 }
 
-                SendError ret = UserGroupManager.Instance.DeleteGroup(cunrrGroup);
+                SendError ret = UserGroupManager.Instance.DeleteGroup(selectedGroup);
                 // A null SendError means the delete succeeded; anything else is shown as an error
                 // and the list is left untouched.
                 if (ret == null)
                 {
                     IList delLst = this.grdUserGroup.ItemsSource as IList;
-                    if (delLst.Contains(cunrrGroup))
+                    if (delLst.Contains(selectedGroup))
                     {
-                        delLst.Remove(cunrrGroup);
+                        delLst.Remove(selectedGroup);
                     }
 
                     List<JsRelateObj> relateObjs = new List<JsRelateObj>();
@@ -243,7 +243,7 @@ namespace JalneLix
                     JsRelateObj relObj = new JsRelateObj()
                     {
                         objId = 0,
-                        userGroupId = cunrrGroup.groupId
+                        userGroupId = selectedGroup.groupId
                     };
                     relateObjs.Add(relObj);
                     UserGroupManager.Instance.delRelateObjs(relateObjs);
@@ -259,31 +259,31 @@ namespace JalneLix
 
         private void RelatePermission()
         {
-            JsUserGroup cunrrGroup = this.grdUserGroup.SelectedItem as JsUserGroup;
-            if (cunrrGroup != null)
+            JsUserGroup selectedGroup = this.grdUserGroup.SelectedItem as JsUserGroup;
+            if (selectedGroup != null)
             {
-                RelatePermissionWindow dlg = new RelatePermissionWindow(cunrrGroup);
+                RelatePermissionWindow dlg = new RelatePermissionWindow(selectedGroup);
                 dlg.ShowDialogExt(true);
             }
         }
 
         private void RelationMonitored()
         {
-            JsUserGroup cunrrGroup = this.grdUserGroup.SelectedItem as JsUserGroup;
-            if (cunrrGroup != null)
+            JsUserGroup selectedGroup = this.grdUserGroup.SelectedItem as JsUserGroup;
+            if (selectedGroup != null)
             {
-                RelationMonitoredWindow dlg = new RelationMonitoredWindow(cunrrGroup);
+                RelationMonitoredWindow dlg = new RelationMonitoredWindow(selectedGroup);
                 dlg.ShowDialogExt(true);
             }
         }
 
         private void grdUserGroup_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            JsUserGroup cunrrGroup = this.grdUserGroup.SelectedItem as JsUserGroup;
+            JsUserGroup selectedGroup = this.grdUserGroup.SelectedItem as JsUserGroup;
 
             // A cleared selection stores null here, since the cast yields null when nothing is
             // selected.
-            UserGroupManager.Instance.CurrentUserGroup = cunrrGroup;
+            UserGroupManager.Instance.CurrentUserGroup = selectedGroup;
         }
     }
 }

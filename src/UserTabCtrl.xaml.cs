@@ -30,8 +30,7 @@ namespace JalneLix
             InitializeComponent();
             // Each instance gets its own UsersVM, and child elements inherit it as their
             // DataContext.
-            UsersVM usersVM = new UsersVM();
-            this.DataContext = usersVM;
+            this.DataContext = new UsersVM();
         }
 
         #endregion

@@ -49,7 +49,7 @@ namespace JalneLix
         private void Init()
         {
             //先控制权限
-            UserPermissionContrl();
+            UserPermissionControl();
 
             // InitEvent runs after the permission step, so its unconditional F6 collapse applies
             // to every user, administrators included.
@@ -81,7 +81,7 @@ namespace JalneLix
             this.funcBar.F1_Action = AddUser;
 
             // Unlike F1 and F3 to F6, edit is not collapsed for non-admins by
-            // UserPermissionContrl.
+            // UserPermissionControl.
             this.funcBar.F2_Action = EditUser;
 
             this.funcBar.F3_Action = UpdatePassword;
@@ -98,7 +98,7 @@ namespace JalneLix
             this.grdUsers.OnPageLoadData = QueryUserData;
         }
 
-        private void UserPermissionContrl()
+        private void UserPermissionControl()
         {
             // The admin check below runs after PermissionControl and can only collapse buttons
             // further, never show them again.
@@ -195,7 +195,7 @@ namespace JalneLix
         {
             UserWindow win = new UserWindow(EnumDef.Mode.ADD);
             bool? isSuccess = win.ShowDialogExt(true);
-            if (isSuccess == true && isSuccess == true)
+            if (isSuccess == true)
             {
                 // The grid reloads only when the dialog returns true; cancelling or a false or
                 // null result leaves it as it is.
@@ -233,9 +233,9 @@ namespace JalneLix
             // Nothing is deleted unless the user answers Yes.
             if (MsgBox.Question(IsFitLanguageService.GetString("LNG_CustomKey2367"/*"确定要删除该用户吗？"*/)) == MessageBoxResult.Yes)
             {
-                SendError isSuccess = UserInfoManager.Instance.DeleteUser(user);
+                SendError sendError = UserInfoManager.Instance.DeleteUser(user);
                 // A null SendError counts as success; any other value is shown as the error.
-                if (isSuccess == null)
+                if (sendError == null)
                 {
                     IList lstTemp = this.grdUsers.ItemsSource as IList;
                     // The deleted row is removed locally instead of reloading, so the other rows
@@ -248,7 +248,7 @@ namespace JalneLix
                 }
                 else
                 {
-                    MsgBox.Error(isSuccess);
+                    MsgBox.Error(sendError);
                 }
             }
         }

@@ -357,7 +357,7 @@ namespace JalneLix
                 // the dialog closes.
                 UserInfoManager.Instance.CurrentUserInfo = lstUsers.Where(x => x.userId == o.ToString()).FirstOrDefault();
                 UserWindow userWindow = new UserWindow(EnumDef.Mode.Edit);
-                bool? result = userWindow.ShowDialogExt(true);
+                userWindow.ShowDialogExt(true);
             }
         }
 
@@ -393,7 +393,7 @@ namespace JalneLix
                 // dialog with argument 0.
                 UserInfoManager.Instance.CurrentUserInfo = lstUsers.Where(x => x.userId == o.ToString()).FirstOrDefault();
                 UpdatePasswordWindow window = new UpdatePasswordWindow(0);
-                bool? ret = window.ShowDialogExt(true);
+                window.ShowDialogExt(true);
             }
         }
 

@@ -54,11 +54,9 @@ namespace JalneLix.Manager
                     classInfos = new Dictionary<IPermissionControlInfo, List<IPermissionControlInfo>>();
                     var infos = ReflexHelper.GetObjectByInterface(typeof(IPermissionControlInfo));
                     List<IPermissionControlInfo> pinfos = new List<IPermissionControlInfo>();
-                    IPermissionControlInfo temp;
                     foreach (var info in infos)
                     {
-                        temp = (IPermissionControlInfo)info;
-                        pinfos.Add(temp);
+                        pinfos.Add((IPermissionControlInfo)info);
                     }
                     foreach (var classInfo in pinfos)
                     {

@@ -168,12 +168,12 @@ namespace JalneLix.Model
                     {
                         if (string.IsNullOrWhiteSpace(itemPerm.className) || isOnlyShowData || ((UserInfoManager.Instance.IsSuperAdmin || (!itemPerm.className.Equals(typeof(CompanyViewMenuCommand).FullName, StringComparison.OrdinalIgnoreCase) && !itemPerm.className.Equals(typeof(UserGroupsMenuCommand).FullName, StringComparison.OrdinalIgnoreCase))) && !itemPerm.className.Equals(typeof(PermissionsMenuCommand).FullName, StringComparison.OrdinalIgnoreCase)))//超级管理员 不是公司管理员和用户组管理员
                         {
-                            var itmePerm = new ObjPermission(itemPerm);
-                            permissionTrees.Add(itmePerm);
+                            var objPermission = new ObjPermission(itemPerm);
+                            permissionTrees.Add(objPermission);
                             // Type 0 nodes start expanded.
                             if (itemPerm.type == 0)
                             {
-                                itmePerm.IsExpanded = true;
+                                objPermission.IsExpanded = true;
                             }
                             // Only positive ids are searched for children; a zero id would match
                             // the root records again and recurse without end.
@@ -184,7 +184,7 @@ namespace JalneLix.Model
                                 // className is blank.
                                 if (string.IsNullOrWhiteSpace(itemPerm.className) || isOnlyShowData || UserInfoManager.Instance.IsSuperAdmin || !itemPerm.className.Equals(typeof(UsersMenuCommand).FullName, StringComparison.OrdinalIgnoreCase))
                                 {
-                                    OrganizationPermissionTree(itemPerm.permissionId, itmePerm.Children, lstPermission, isOnlyShowData);
+                                    OrganizationPermissionTree(itemPerm.permissionId, objPermission.Children, lstPermission, isOnlyShowData);
                                 }
                             }
                         }

@@ -173,19 +173,19 @@ namespace JalneLix.Windows
         private void chkMonitored_Click(object sender, RoutedEventArgs e)
         {
             var chkBox = e.Source as CheckBox;
-            var objPermission = chkBox.DataContext as ObjRelateMonitored;
-            if (chkBox != null && objPermission != null)
+            var objMonitored = chkBox.DataContext as ObjRelateMonitored;
+            if (chkBox != null && objMonitored != null)
             {
                 // The clicked node becomes selected, then its new checked state is pushed down to
                 // all descendants and up through its ancestors.
-                objPermission.IsSelected = true;
+                objMonitored.IsSelected = true;
                 if (chkBox.IsChecked.Value)
                 {
-                    SetMonitoredCheck(objPermission, true);
+                    SetMonitoredCheck(objMonitored, true);
                 }
                 else
                 {
-                    SetMonitoredCheck(objPermission, false);
+                    SetMonitoredCheck(objMonitored, false);
                 }
             }
         }
@@ -206,19 +206,19 @@ namespace JalneLix.Windows
         private void chkSelectAll_Click(object sender, RoutedEventArgs e)
         {
             var chkBox = e.Source as CheckBox;
-            var lstPermissions = tvRelateObjs.DataSource as IList<ObjRelateMonitored>;
-            if (chkBox != null && lstPermissions != null)
+            var lstMonitoreds = tvRelateObjs.DataSource as IList<ObjRelateMonitored>;
+            if (chkBox != null && lstMonitoreds != null)
             {
                 // Checking checks every node and gives the box the cancel label; clearing unchecks
                 // every node and restores the select-all label.
                 if (chkBox.IsChecked.Value)
                 {
-                    ObjRelateMonitored.CheckNode(lstPermissions, true);
+                    ObjRelateMonitored.CheckNode(lstMonitoreds, true);
                     SetSelectBoxContent(false);
                 }
                 else
                 {
-                    ObjRelateMonitored.CheckNode(lstPermissions, false);
+                    ObjRelateMonitored.CheckNode(lstMonitoreds, false);
                     SetSelectBoxContent(true);
                 }
             }
@@ -232,7 +232,7 @@ namespace JalneLix.Windows
             if (MsgBox.Question(IsFitLanguageService.GetString("LNG_CustomKey2471")) == MessageBoxResult.Yes)
             {
                 // The list returned is never empty, so lstRelateObjs[0] below always exists.
-                List<JsRelateObj> lstRelateObjs = GetRelatetObjs();
+                List<JsRelateObj> lstRelateObjs = GetRelateObjs();
                 if (lstRelateObjs.Count == 0)
                 {
                     UIExtend.Tips(IsFitLanguageService.GetString("LNG_CustomKey2472"));
@@ -351,9 +351,9 @@ namespace JalneLix.Windows
         /// children A and B; unchecking A leaves P checked because B is still checked; unchecking B
         /// then clears P and moves on to P's parent.
         /// </summary>
-        private void SetUpwardCheck(ObjRelateMonitored objPermission, bool isChecked)
+        private void SetUpwardCheck(ObjRelateMonitored objMonitored, bool isChecked)
         {
-            var parent = ObjRelateMonitored.GetMonitoredById(tvRelateObjs.DataSource as IList<ObjRelateMonitored>, objPermission.PId);
+            var parent = ObjRelateMonitored.GetMonitoredById(tvRelateObjs.DataSource as IList<ObjRelateMonitored>, objMonitored.PId);
             if (parent != null)
             {
                 if (isChecked)
@@ -365,7 +365,7 @@ namespace JalneLix.Windows
                     bool isMatch = false;
                     foreach (ObjRelateMonitored item in parent.NodeChildren)
                     {
-                        if (item != objPermission && item.IsChecked != isChecked)
+                        if (item != objMonitored && item.IsChecked != isChecked)
                         {
                             isMatch = true;
                             break;
@@ -393,14 +393,14 @@ namespace JalneLix.Windows
         /// Only checked nodes whose ObjType is 2 become relations, with objId converted from the
         /// node's ObjId; checked nodes of other types are skipped.
         /// </summary>
-        private List<JsRelateObj> GetRelatetObjs()
+        private List<JsRelateObj> GetRelateObjs()
         {
             var relateObjs = new List<JsRelateObj>();
-            var lstSelectPermission = GetSelectPermissions();
-            if (lstSelectPermission.Count > 0)
+            var lstSelectMonitoreds = GetSelectMonitoreds();
+            if (lstSelectMonitoreds.Count > 0)
             {
                 JsRelateObj relateObj;
-                foreach (var item in lstSelectPermission)
+                foreach (var item in lstSelectMonitoreds)
                 {
                     if (item.ObjType == 2)
                     {
@@ -430,30 +430,30 @@ namespace JalneLix.Windows
             return relateObjs;
         }
 
-        private List<ObjRelateMonitored> GetSelectPermissions()
+        private List<ObjRelateMonitored> GetSelectMonitoreds()
         {
-            var lstSelectPermission = new List<ObjRelateMonitored>();
-            var lstPermissions = tvRelateObjs.DataSource as IList<ObjRelateMonitored>;
-            GetSelectPermissions(lstSelectPermission, lstPermissions);
-            return lstSelectPermission;
+            var lstSelectMonitoreds = new List<ObjRelateMonitored>();
+            var lstMonitoreds = tvRelateObjs.DataSource as IList<ObjRelateMonitored>;
+            GetSelectMonitoreds(lstSelectMonitoreds, lstMonitoreds);
+            return lstSelectMonitoreds;
         }
 
         /// <summary>
         /// Pre-order walk of the whole tree: a checked node is added before its children, and
         /// children are visited whether or not their parent is checked.
         /// </summary>
-        private void GetSelectPermissions(IList<ObjRelateMonitored> lstSelectPermission, IList<ObjRelateMonitored> lstPermissions)
+        private void GetSelectMonitoreds(IList<ObjRelateMonitored> lstSelectMonitoreds, IList<ObjRelateMonitored> lstMonitoreds)
         {
-            foreach (var item in lstPermissions)
+            foreach (var item in lstMonitoreds)
             {
                 if (item.IsChecked)
                 {
-                    lstSelectPermission.Add(item);
+                    lstSelectMonitoreds.Add(item);
                 }
 
                 if (item.HasChildren)
                 {
-                    GetSelectPermissions(lstSelectPermission, (IList<ObjRelateMonitored>)item.NodeChildren);
+                    GetSelectMonitoreds(lstSelectMonitoreds, (IList<ObjRelateMonitored>)item.NodeChildren);
                 }
             }
         }

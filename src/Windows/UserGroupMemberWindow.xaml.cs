@@ -50,7 +50,7 @@ namespace JalneLix.Windows
         private void SetWindowSize()
         {
             // For a 1920×1040 work area this gives 1536×832.
-            this.Width = SystemParameters.WorkArea.Width * 0.8; ;
+            this.Width = SystemParameters.WorkArea.Width * 0.8;
             this.Height = SystemParameters.WorkArea.Height * 0.8;
         }
 

@@ -41,16 +41,16 @@ namespace JalneLix.Ctrl.Company
         {
             // Both callbacks are set before the first LoadData call, so they are in place when it
             // runs.
-            this.dgCompany.OnPageCondition = new Func<DataPageInfo, bool>(GetSearchCondition);
-            this.dgCompany.OnPageLoadData = new Func<DataPageInfo, IEnumerable>(SearchData);
-            EnablePermissionContrl();
+            this.dgCompany.OnPageCondition = GetSearchCondition;
+            this.dgCompany.OnPageLoadData = SearchData;
+            EnablePermissionControl();
             this.dgCompany.LoadData();
         }
 
         /// <summary>
         /// 权限及用户类型处理
         /// </summary>
-        private void EnablePermissionContrl()
+        private void EnablePermissionControl()
         {
             PermissionManager.Instance.PermissionControl(typeof(JalneLix.CompanyViewMenuCommand).FullName, btnAdd, btnEdit, btnDelete, btnSearch);
             // This runs after PermissionControl, so whatever that set, add and delete end up
